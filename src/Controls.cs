@@ -152,6 +152,14 @@ namespace netset
 		public string Command;
 		public string Fail;
 	}
+	public class AppSelect
+	{
+		public string Name;
+		public bool check;
+		public string Command;
+		public string Next;
+		public string Fail;
+	}
 	public class PfvForm
 	{
 		public string WindowName;
