@@ -346,12 +346,12 @@ namespace netset
         public void ButtonExec(Button btn)
         {
             int num = 0;
-            // While OpenErrorDialog shows its dialogs, any click only hides the dialog. num is
-            // still 0 here, so 0 is the only result ever stored.
+            // While OpenErrorDialog shows its dialogs, any click only hides the dialog and stores
+            // the index of the clicked button in the dialog's region.
             if (this.errDialogShow)
             {
                 this.modalDlg.Hide();
-                this.errDialogResult = num;
+                this.errDialogResult = this.GetButtonIndexFind(this.modalDlg, btn.Name);
             }
             else
             {
@@ -369,9 +369,6 @@ namespace netset
                 else if (windowName == "NetworkSettingWindow")
                 {
                     PfvRegion region = currentForm.GetRegion(this._region);
-                    // Only this window looks up the clicked button. Elsewhere num stays 0, so the
-                    // first registered button's Next, command and Fail apply whichever button was
-                    // clicked.
                     num = this.GetButtonIndexFind(region, btn.Name);
                     text = region.Buttons[num].Next;
                     pfvRegion = region;
@@ -408,10 +405,16 @@ namespace netset
                 }
                 else
                 {
+                    num = this.GetButtonIndexFind(currentForm.GetRegion(this._region), btn.Name);
                     text = currentForm.GetRegion(this._region).Buttons[num].Next;
                     pfvRegion = currentForm.GetRegion(this._region);
                     text2 = currentForm.GetRegion(this._region).Buttons[num].Commnad;
                     text3 = currentForm.GetRegion(this._region).Buttons[num].Fail;
+                }
+                // The check boxes of the clicked window decide which windows of the chain follow.
+                if (currentForm.GetRegion(this._region).CheckBoxs.Count > 0)
+                {
+                    this.AppSelectWindow(currentForm);
                 }
                 if (this._appSelectList != null)
                 {
@@ -1320,7 +1323,6 @@ namespace netset
                         comboBox.BackColor = this.att.Background;
                         comboBox.ForeColor = this.att.Foreground;
                         comboBox.Font = new Font(this.att.FontFamily, this.att.FontSize, FontStyle.Regular, GraphicsUnit.Point, 128);
-                        comboBox.SelectedIndexChanged += new EventHandler(this.comboBox_SelectedIndexChanged);
                         if (this.att.Visit == "Collapsed")
                         {
                             comboBox.Visible = false;
@@ -1348,8 +1350,10 @@ namespace netset
                             comboBox.Items.Add(comboboxItem);
                         }
                         // SelectedIndex must be -1 or lower than the number of items, or the
-                        // assignment throws. Setting it also raises SelectedIndexChanged.
+                        // assignment throws. The handler is attached after it, since no window is
+                        // current while the layout is read.
                         comboBox.SelectedIndex = this.att.SelIdx;
+                        comboBox.SelectedIndexChanged += new EventHandler(this.comboBox_SelectedIndexChanged);
 
                         this.GetLastForm().GetLastRegion().Controls.Add(comboBox);
                         // The lists are cleared so that the next ComboBox starts without items.
