@@ -48,8 +48,15 @@ namespace netset.Tests
 
                 PfvRegion end = window.GetPfvRegion("AppEndWindow");
                 bool endShown = false;
-                Sandbox.WhenIdle(() => endShown = end.Visible);
-                Sandbox.WhenIdle(() => { end.Close(); return endShown; });
+                Sandbox.WhenIdle(() =>
+                {
+                    if (end.Visible)
+                    {
+                        endShown = true;
+                        end.Close();
+                    }
+                    return endShown;
+                });
                 Click(window, "InstallA", "Go");
                 Assert.True(endShown);
                 Assert.False(window.GetPfvRegion("InstallB").Visible);
