@@ -346,11 +346,11 @@ namespace netset
         public void ButtonExec(Button btn)
         {
             int num = 0;
-            // While OpenErrorDialog shows its dialogs, any click only hides the dialog and stores
+            // While OpenErrorDialog shows its dialogs, any click only ends the dialog and stores
             // the index of the clicked button in the dialog's region.
             if (this.errDialogShow)
             {
-                this.modalDlg.Hide();
+                this.modalDlg.DialogResult = DialogResult.OK;
                 this.errDialogResult = this.GetButtonIndexFind(this.modalDlg, btn.Name);
             }
             else
@@ -361,10 +361,10 @@ namespace netset
                 string text3 = null;
                 PfvRegion pfvRegion = null;
                 string windowName = currentForm.WindowName;
-                // Any button on AppEndWindow closes this window.
+                // Any button on AppEndWindow closes this window, once its dialog has ended.
                 if (windowName == "AppEndWindow")
                 {
-                    base.Close();
+                    base.BeginInvoke(new MethodInvoker(base.Close));
                 }
                 else if (windowName == "NetworkSettingWindow")
                 {
@@ -457,7 +457,7 @@ namespace netset
                 bool flag = false;
                 if (this.dialog != null)
                 {
-                    this.dialog.Hide();
+                    this.dialog.DialogResult = DialogResult.OK;
                 }
                 foreach (PfvForm current in this._forms)
                 {

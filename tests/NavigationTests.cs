@@ -53,14 +53,40 @@ namespace netset.Tests
                     if (end.Visible)
                     {
                         endShown = true;
-                        end.Close();
+                        Click(window, "AppEndWindow", "Done");
                     }
                     return endShown;
                 });
                 Click(window, "InstallA", "Go");
+                Application.DoEvents();
                 Assert.True(endShown);
+                Assert.True(window.IsDisposed);
                 Assert.False(window.GetPfvRegion("InstallB").Visible);
                 Assert.Equal(new[] { "a.bat" }, sandbox.Calls());
+            });
+        }
+
+        [Fact]
+        public void AppCancelWindowWaitsForItsButtonEachTimeAndTheWindowBehindWorksAgain()
+        {
+            Sandbox.Run(sandbox =>
+            {
+                MainWindow window = Sandbox.Open("data/flow.xml", "usuk");
+                int clicks = 0;
+                Sandbox.WhenIdle(() =>
+                {
+                    if (window.GetPfvRegion("AppCancelWindow").Visible)
+                    {
+                        clicks++;
+                        Click(window, "AppCancelWindow", "Ok");
+                    }
+                    return clicks == 2;
+                });
+                Click(window, "StartWindow", "Stop");
+                Click(window, "StartWindow", "Stop");
+                Assert.Equal(2, clicks);
+                Click(window, "StartWindow", "Back");
+                Assert.True(window.GetPfvRegion("BackWindow").Visible);
             });
         }
 
@@ -83,6 +109,7 @@ namespace netset.Tests
                     return false;
                 });
                 Assert.Equal(1, window.OpenErrorDialog());
+                Assert.True(window.GetPfvRegion("ComboWindow").Enabled);
             });
         }
 
