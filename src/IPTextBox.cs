@@ -141,13 +141,15 @@ namespace netset
                     }
                     else
                     {
-                        // Split replaces the IPPart array; fewer than four parts throws when
-                        // indexing and returns false, and extra parts are ignored.
-                        IPPart = IPAddress.Split('.');
+                        // The parts are copied into IPPart, which keeps its size; fewer than
+                        // four parts throws when indexing and returns false, and extra parts are
+                        // ignored.
+                        string[] parts = IPAddress.Split('.');
                         for (i = 0; i < ChildBoxNum; i++)
                         {
                             if (i % 2 == 0)
                             {
+                                IPPart[j] = parts[j];
                                 ChildBox[i].Text = IPPart[j];
                                 j++;
                             }

@@ -1111,7 +1111,6 @@ namespace netset
                         textBox.Name = this.att.Name;
                         textBox.Size = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
                         textBox.TabIndex = this._tabIndex++;
-                        textBox.TabIndex = 0;
                         textBox.Text = this.att.Content;
                         textBox.ForeColor = this.att.Foreground;
                         textBox.BackColor = this.att.Background;
@@ -1467,6 +1466,7 @@ namespace netset
                         pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         graphics3.DrawLine(pen, 0, 0, pfvListBox3.Width, 0);
                         graphics3.Dispose();
+                        pen.Dispose();
                         pictureBox2.Image = bitmap2;
                     }
                     break;
@@ -1568,11 +1568,18 @@ namespace netset
             this._forms = new List<PfvForm>();
             this.tvDebug.Nodes.Add("Root");
             base.SuspendLayout();
-            while (this.reader.Read())
+            try
             {
-                this.Element = this.reader.Name;
-                this.AttributeParser();
-                this.ElementParser();
+                while (this.reader.Read())
+                {
+                    this.Element = this.reader.Name;
+                    this.AttributeParser();
+                    this.ElementParser();
+                }
+            }
+            finally
+            {
+                this.reader.Close();
             }
             base.ResumeLayout(false);
         }

@@ -19,6 +19,7 @@ namespace netset
         private BackgroundWorker _backgroundWorker;
         private ProgressBar _progress;
         private string _command;
+        private bool _copied;
 
         public PfvCopyWindow(List<NetSetCopyList> copyFile, PfvRegion copyRegion, string copyCmd)
         {
@@ -27,7 +28,11 @@ namespace netset
             _command = copyCmd;
         }
 
-        public void Copy() {
+        /// <summary>
+        /// Returns true only when every file was copied; false when the copy was cancelled,
+        /// failed partway or never started.
+        /// </summary>
+        public bool Copy() {
             _backgroundWorker = new BackgroundWorker();
             _backgroundWorker.DoWork += new DoWorkEventHandler(DoWork);
             _backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(ProgressChanged);
@@ -52,8 +57,8 @@ namespace netset
                 _progress = (ProgressBar)control[0];
                 _progress.Minimum = 0;
                 // Maximum is Count - 1 because DoWork reports the zero-based index, e.g. 5 files
-                // report 0..4; an empty list gives a maximum of -1.
-                _progress.Maximum = _fileList.Count - 1;
+                // report 0..4; an empty list gives a maximum of 0.
+                _progress.Maximum = Math.Max(_fileList.Count - 1, 0);
                 _progress.Value = 0;
 
                 _backgroundWorker.WorkerReportsProgress = true;
@@ -66,6 +71,7 @@ namespace netset
                     Application.DoEvents();
                 }
             }
+            return _copied;
         }
 
         private void Cancel_Click(object sender, EventArgs e) {
@@ -87,8 +93,8 @@ namespace netset
                     break;
                 }
                 if (File.Exists(_fileList[i].Src)) {
-                    // Source and destination are joined with a single space and no quoting.
-                    string arg = _fileList[i].Src + " " + _fileList[i].Dst;
+                    // Source and destination are quoted, so that a path may hold spaces.
+                    string arg = string.Format("\"{0}\" \"{1}\"", _fileList[i].Src, _fileList[i].Dst);
                     AppExec exec = new AppExec();
                     int nRet = exec.CallBatch(_command, arg);
                     // A negative script result or a missing source file ends the whole copy and
@@ -113,6 +119,7 @@ namespace netset
 
         private void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             // Runs on completion, cancellation or failure alike, so the window always hides.
+            _copied = !e.Cancelled && e.Error == null;
             _region.Hide();
         }
     }

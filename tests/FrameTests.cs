@@ -100,6 +100,9 @@ namespace netset.Tests
                 Assert.Equal("", box.IPAddress);
                 box.IPAddress = "10.1";
                 Assert.False(box.UpdateData(true));
+                box.Controls[4].Text = "5";
+                Assert.True(box.UpdateData(false));
+                Assert.Equal("10.1.5.3", box.IPAddress);
             });
         }
 

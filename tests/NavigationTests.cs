@@ -132,19 +132,21 @@ namespace netset.Tests
             {
                 sandbox.Script("copy.bat", 0, "cp \"$1\" \"$2\"");
                 PfvRegion region = Sandbox.Open("data/dialogs.xml", "usuk").GetPfvRegion("CopyWindow");
-                File.WriteAllText("one", "1");
+                File.WriteAllText("one file", "1");
                 File.WriteAllText("two", "2");
                 var files = new List<NetSetCopyList> {
-                    new NetSetCopyList { Src = "one", Dst = "one.copy" },
+                    new NetSetCopyList { Src = "one file", Dst = "one copy" },
                     new NetSetCopyList { Src = "two", Dst = "two.copy" } };
-                new PfvCopyWindow(files, region, "../batch/copy.bat").Copy();
+                Assert.True(new PfvCopyWindow(files, region, "../batch/copy.bat").Copy());
                 Assert.Equal("2", File.ReadAllText("two.copy"));
                 Assert.False(region.Visible);
 
                 files.Insert(1, new NetSetCopyList { Src = "missing", Dst = "missing.copy" });
                 files[2].Dst = "two.again";
-                new PfvCopyWindow(files, region, "../batch/copy.bat").Copy();
-                Assert.Equal(new[] { "copy.bat [one] [one.copy]", "copy.bat [two] [two.copy]", "copy.bat [one] [one.copy]" }, sandbox.Calls());
+                Assert.False(new PfvCopyWindow(files, region, "../batch/copy.bat").Copy());
+                Assert.Equal(new[] { "copy.bat [one file] [one copy]", "copy.bat [two] [two.copy]", "copy.bat [one file] [one copy]" }, sandbox.Calls());
+                Assert.False(region.Visible);
+                Assert.True(new PfvCopyWindow(new List<NetSetCopyList>(), region, "../batch/copy.bat").Copy());
                 Assert.False(region.Visible);
             });
         }
