@@ -345,7 +345,7 @@ namespace netset
         /// </summary>
         public void ButtonExec(Button btn)
         {
-            int num = 0;
+            int index = 0;
             // While OpenErrorDialog shows its dialogs, any click only ends the dialog and stores
             // the index of the clicked button in the dialog's region.
             if (this.errDialogShow)
@@ -356,38 +356,38 @@ namespace netset
             else
             {
                 PfvForm currentForm = this.GetCurrentForm();
-                string text = null;
-                string text2 = null;
-                string text3 = null;
-                PfvRegion pfvRegion = null;
+                string next = null;
+                string command = null;
+                string fail = null;
+                PfvRegion clickedRegion = null;
                 string windowName = currentForm.WindowName;
                 // Any button on AppEndWindow closes this window, once its dialog has ended.
-                if (windowName == "AppEndWindow")
+                if (windowName == AppEndWindowName)
                 {
                     base.BeginInvoke(new MethodInvoker(base.Close));
                 }
-                else if (windowName == "NetworkSettingWindow")
+                else if (windowName == NetworkSettingWindowName)
                 {
                     PfvRegion region = currentForm.GetRegion(this._region);
-                    num = this.GetButtonIndexFind(region, btn.Name);
-                    text = region.Buttons[num].Next;
-                    pfvRegion = region;
-                    text2 = region.Buttons[num].Commnad;
-                    text3 = region.Buttons[num].Fail;
+                    index = this.GetButtonIndexFind(region, btn.Name);
+                    next = region.Buttons[index].Next;
+                    clickedRegion = region;
+                    command = region.Buttons[index].Commnad;
+                    fail = region.Buttons[index].Fail;
                     // NextClose and CancelClose end with ExitCode 0 and -1. OpenDetail opens the
                     // Japanese or the English PDF through a batch file, using paths relative to
                     // the working directory.
-                    if (text == "NextClose")
+                    if (next == "NextClose")
                     {
                         this.ExitCode = 0;
                         base.Close();
                     }
-                    else if (text == "CancelClose")
+                    else if (next == "CancelClose")
                     {
                         this.ExitCode = -1;
                         base.Close();
                     }
-                    else if (text == "OpenDetail")
+                    else if (next == "OpenDetail")
                     {
                         string path;
                         switch (this._region)
@@ -405,11 +405,11 @@ namespace netset
                 }
                 else
                 {
-                    num = this.GetButtonIndexFind(currentForm.GetRegion(this._region), btn.Name);
-                    text = currentForm.GetRegion(this._region).Buttons[num].Next;
-                    pfvRegion = currentForm.GetRegion(this._region);
-                    text2 = currentForm.GetRegion(this._region).Buttons[num].Commnad;
-                    text3 = currentForm.GetRegion(this._region).Buttons[num].Fail;
+                    index = this.GetButtonIndexFind(currentForm.GetRegion(this._region), btn.Name);
+                    next = currentForm.GetRegion(this._region).Buttons[index].Next;
+                    clickedRegion = currentForm.GetRegion(this._region);
+                    command = currentForm.GetRegion(this._region).Buttons[index].Commnad;
+                    fail = currentForm.GetRegion(this._region).Buttons[index].Fail;
                 }
                 // The check boxes of the clicked window decide which windows of the chain follow.
                 if (currentForm.GetRegion(this._region).CheckBoxs.Count > 0)
@@ -420,77 +420,76 @@ namespace netset
                 {
                     for (int i = 0; i < this._appSelectList.Count; i++)
                     {
-                        if (this._appSelectList[i].Next == text)
+                        if (this._appSelectList[i].Next == next)
                         {
                             if (this._appSelectList[i].check)
                             {
-                                text = this._appSelectList[i].Next;
-                                text2 = this._appSelectList[i].Command;
-                                text3 = this._appSelectList[i].Fail;
+                                next = this._appSelectList[i].Next;
+                                command = this._appSelectList[i].Command;
+                                fail = this._appSelectList[i].Fail;
                                 break;
                             }
                             if (i + 1 < this._appSelectList.Count)
                             {
-                                text = this._appSelectList[i + 1].Next;
+                                next = this._appSelectList[i + 1].Next;
                             }
                             else
                             {
-                                text = "AppEndWindow";
-                                text2 = "";
-                                text3 = "";
+                                next = AppEndWindowName;
+                                command = "";
+                                fail = "";
                             }
                         }
                     }
                 }
                 // An empty command runs nothing. A negative result from the batch redirects to the
                 // Fail window.
-                if (text2 != string.Empty)
+                if (command != string.Empty)
                 {
-                    this.OutputString("exec:" + text2);
-                    AppExec appExec2 = new AppExec();
-                    int num2 = appExec2.CallBatch(text2);
-                    if (num2 < 0)
+                    this.OutputString("exec:" + command);
+                    AppExec appExec = new AppExec();
+                    int result = appExec.CallBatch(command);
+                    if (result < 0)
                     {
-                        text = text3;
+                        next = fail;
                     }
                 }
-                bool flag = false;
+                bool found = false;
                 if (this.dialog != null)
                 {
                     this.dialog.DialogResult = DialogResult.OK;
                 }
                 foreach (PfvForm current in this._forms)
                 {
-                    if (current.GetRegion(this._region) != null && current.WindowName == text)
+                    if (current.GetRegion(this._region) != null && current.WindowName == next)
                     {
-                        this.OutputString("find = " + text);
-                        flag = true;
+                        this.OutputString("find = " + next);
+                        found = true;
                         this.prevForm = this.GetCurrentForm();
                         this.SetCurrentForm(current);
-                        PfvRegion region2 = this.GetCurrentForm().GetRegion(this._region);
-                        string a2;
+                        PfvRegion nextRegion = this.GetCurrentForm().GetRegion(this._region);
                         // The end and cancel windows are shown modally and block here. After they
                         // close, the current form goes back to the one that was current before,
                         // and the window behind them stays shown.
-                        if ((a2 = text) != null && (a2 == "AppEndWindow" || a2 == "AppCancelWindow"))
+                        if (next == AppEndWindowName || next == AppCancelWindowName)
                         {
-                            this.dialog = region2;
-                            region2.ShowDialog();
+                            this.dialog = nextRegion;
+                            nextRegion.ShowDialog();
                             this.SetCurrentForm(this.prevForm);
                             break;
                         }
                         // Other targets replace the window that was clicked: it is hidden and the
                         // new one shown modelessly.
-                        pfvRegion.Hide();
-                        region2.Show();
+                        clickedRegion.Hide();
+                        nextRegion.Show();
                         break;
                     }
                 }
                 // When no Window with that name has a region for the current region key, the name
                 // is only logged and the current window stays.
-                if (!flag)
+                if (!found)
                 {
-                    this.OutputString("遷移先が見つからない:" + text);
+                    this.OutputString("遷移先が見つからない:" + next);
                 }
             }
         }
@@ -502,12 +501,12 @@ namespace netset
         /// </summary>
         public int OpenErrorDialog()
         {
-            this.modalDlg = GetPfvRegion("ErrorDialogWindow");
+            this.modalDlg = GetPfvRegion(ErrorDialogWindow);
             this.errDialogShow = true;
             this.modalDlg.ShowDialog();
             this.errDialogShow = false;
 
-            this.modalDlg = GetPfvRegion("InstCancelWindow");
+            this.modalDlg = GetPfvRegion(InstCancelWindow);
             this.errDialogShow = true;
             this.modalDlg.ShowDialog();
             this.errDialogShow = false;
@@ -524,7 +523,7 @@ namespace netset
         {
             PfvRegion pfvRegion = (PfvRegion)sender;
             string name = pfvRegion.Name;
-            if (name == null || (name != "AppEndWindow" && name != "AppCancelWindow" && name != "ErrorDialogWindow" && name != "InstCancelWindow"))
+            if (name == null || (name != AppEndWindowName && name != AppCancelWindowName && name != ErrorDialogWindow && name != InstCancelWindow))
             {
                 this.Close();
             }
