@@ -62,7 +62,7 @@ namespace netset
 		public string Fail;
 		public string Command;
 		public string Source;
-		public string Visit;
+		public string Visibility;
 		public string Item;
 		public string Src;
 		public string Dest;
@@ -91,7 +91,7 @@ namespace netset
 			Fail ="";
 			Command ="";
 			Source = "";
-			Visit = "";
+			Visibility = "";
 			SelIdx = 0;
 			Items.Clear();
 			Names.Clear();
@@ -105,7 +105,7 @@ namespace netset
 		public string Title;
 		public string Next;
 		public string Fail;
-		public string Commnad;
+		public string Command;
 		public string Content;
 	}
 	public class PfvRegion : Form

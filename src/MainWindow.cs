@@ -372,7 +372,7 @@ namespace netset
                     index = this.GetButtonIndexFind(region, btn.Name);
                     next = region.Buttons[index].Next;
                     clickedRegion = region;
-                    command = region.Buttons[index].Commnad;
+                    command = region.Buttons[index].Command;
                     fail = region.Buttons[index].Fail;
                     // NextClose and CancelClose end with ExitCode 0 and -1. OpenDetail opens the
                     // Japanese or the English PDF through a batch file, using paths relative to
@@ -408,7 +408,7 @@ namespace netset
                     index = this.GetButtonIndexFind(currentForm.GetRegion(this._region), btn.Name);
                     next = currentForm.GetRegion(this._region).Buttons[index].Next;
                     clickedRegion = currentForm.GetRegion(this._region);
-                    command = currentForm.GetRegion(this._region).Buttons[index].Commnad;
+                    command = currentForm.GetRegion(this._region).Buttons[index].Command;
                     fail = currentForm.GetRegion(this._region).Buttons[index].Fail;
                 }
                 // The check boxes of the clicked window decide which windows of the chain follow.
@@ -640,7 +640,7 @@ namespace netset
                                         this.att.Next = text;
                                         break;
                                     case "Visibility":
-                                        this.att.Visit = text;
+                                        this.att.Visibility = text;
                                         break;
                                 }
                                 break;
@@ -674,7 +674,7 @@ namespace netset
                                         this.att.Name = text;
                                         break;
                                     case "Visibility":
-                                        this.att.Visit = text;
+                                        this.att.Visibility = text;
                                         break;
                                     case "SelectedIndex":
                                         this.att.SelIdx = int.Parse(text);
@@ -705,7 +705,7 @@ namespace netset
                                         this.att.Name = text;
                                         break;
                                     case "Visibility":
-                                        this.att.Visit = text;
+                                        this.att.Visibility = text;
                                         break;
                                 }
                                 break;
@@ -902,7 +902,7 @@ namespace netset
                         button.Font = new Font(this.att.FontFamily, this.att.FontSize, FontStyle.Regular, GraphicsUnit.Point, 128);
                         button.BackColor = this.att.Background;
                         button.ForeColor = this.att.Foreground;
-                        if (this.att.Visit == "Collapsed")
+                        if (this.att.Visibility == "Collapsed")
                         {
                             button.Visible = false;
                         }
@@ -912,7 +912,7 @@ namespace netset
                         }
                         // Visibility is not reset by AttributeParser. It is cleared here so that
                         // "Collapsed" does not carry over to the next control.
-                        this.att.Visit = "";
+                        this.att.Visibility = "";
                         if (this._listBoxItemMode)
                         {
                             int index3 = this.GetLastForm().GetLastRegion().ListBoxs.Count - 1;
@@ -1018,7 +1018,7 @@ namespace netset
                         checkBox.BackColor = this.att.Background;
                         checkBox.ForeColor = this.att.Foreground;
                         // A collapsed checkbox is always unchecked, whatever IsChecked says.
-                        if (this.att.Visit == "Collapsed")
+                        if (this.att.Visibility == "Collapsed")
                         {
                             checkBox.Visible = false;
                             checkBox.Checked = false;
@@ -1028,7 +1028,7 @@ namespace netset
                             checkBox.Visible = true;
                             checkBox.Checked = this.att.Check;
                         }
-                        this.att.Visit = "";
+                        this.att.Visibility = "";
                         checkBox.Font = new Font(this.att.FontFamily, this.att.FontSize, FontStyle.Regular, GraphicsUnit.Point, 128);
                         if (this._listBoxItemMode)
                         {
@@ -1200,7 +1200,7 @@ namespace netset
                                 {
                                     pfvButton.Next = this.att.Next;
                                     pfvButton.Fail = this.att.Fail;
-                                    pfvButton.Commnad = this.att.Command;
+                                    pfvButton.Command = this.att.Command;
                                     break;
                                 }
                             }
@@ -1321,7 +1321,7 @@ namespace netset
                         comboBox.BackColor = this.att.Background;
                         comboBox.ForeColor = this.att.Foreground;
                         comboBox.Font = new Font(this.att.FontFamily, this.att.FontSize, FontStyle.Regular, GraphicsUnit.Point, 128);
-                        if (this.att.Visit == "Collapsed")
+                        if (this.att.Visibility == "Collapsed")
                         {
                             comboBox.Visible = false;
                         }
@@ -1329,7 +1329,7 @@ namespace netset
                         {
                             comboBox.Visible = true;
                         }
-                        this.att.Visit = "";
+                        this.att.Visibility = "";
 
                         // An item without a matching Name gets "". With three Content values and
                         // two Names, the third item's Name is "".
