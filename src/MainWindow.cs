@@ -821,10 +821,10 @@ namespace netset
         private void SetRegion()
         {
             Graphics graphics = Graphics.FromHwnd(IntPtr.Zero);
-            float num = (float)graphics.DpiX / 96f;
-            float num2 = (float)graphics.DpiY / 96f;
+            float scaleX = graphics.DpiX / 96f;
+            float scaleY = graphics.DpiY / 96f;
             graphics.Dispose();
-            this.GetLastForm().GetLastRegion().ClientSize = new Size(Convert.ToInt32((float)this.win.Width * num), Convert.ToInt32((float)this.win.Height * num2));
+            this.GetLastForm().GetLastRegion().ClientSize = new Size(Convert.ToInt32(this.win.Width * scaleX), Convert.ToInt32(this.win.Height * scaleY));
             this.GetLastForm().GetLastRegion().BackColor = this.win.Background;
             this.GetLastForm().GetLastRegion().ForeColor = this.win.Foreground;
             this.GetLastForm().GetLastRegion().Name = this.win.Name;
@@ -849,20 +849,20 @@ namespace netset
         private void SetMaxClientSize()
         {
             PfvRegion lastRegion = this.GetLastForm().GetLastRegion();
-            int num = lastRegion.ClientSize.Width;
-            int num2 = lastRegion.ClientSize.Height;
+            int width = lastRegion.ClientSize.Width;
+            int height = lastRegion.ClientSize.Height;
             foreach (Control control in lastRegion.Controls)
             {
-                if (num2 < control.Bounds.Bottom)
+                if (height < control.Bounds.Bottom)
                 {
-                    num2 = control.Bounds.Bottom;
+                    height = control.Bounds.Bottom;
                 }
-                if (num < control.Bounds.Right)
+                if (width < control.Bounds.Right)
                 {
-                    num = control.Bounds.Right;
+                    width = control.Bounds.Right;
                 }
             }
-            this.GetLastForm().GetLastRegion().ClientSize = new Size(num, num2);
+            this.GetLastForm().GetLastRegion().ClientSize = new Size(width, height);
         }
 
         /// <summary>
@@ -874,8 +874,8 @@ namespace netset
         private void ElementParser()
         {
             Graphics graphics = Graphics.FromHwnd(IntPtr.Zero);
-            float num = (float)graphics.DpiX / 96f;
-            float num2 = (float)graphics.DpiY / 96f;
+            float scaleX = graphics.DpiX / 96f;
+            float scaleY = graphics.DpiY / 96f;
             graphics.Dispose();
             string element = this.Element;
             if (element == null)
@@ -890,9 +890,9 @@ namespace netset
                 case "Button":
                     {
                         Button button = new Button();
-                        button.Location = new Point(Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2));
+                        button.Location = new Point(Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY));
                         button.Name = this.att.Name;
-                        button.Size = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                        button.Size = new Size(Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                         // The tab counter is reset for each region in SetRegion, so tab order
                         // follows the element order inside one region.
                         button.TabIndex = this._tabIndex++;
@@ -934,7 +934,7 @@ namespace netset
                                     if (control3.Name == "NetSetFrame" && control3.GetType() == typeof(NetSetCustom))
                                     {
                                         ((NetSetCustom)control3).SetControlText(this.att.Name, this.att.Content);
-                                        ((NetSetCustom)control3).SetControlSize(this.att.Name, Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2), Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                                        ((NetSetCustom)control3).SetControlSize(this.att.Name, Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY), Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                                         ((NetSetCustom)control3).SetControlFont(this.att.Name, this.att.FontFamily, this.att.FontSize);
                                     }
                                 }
@@ -1009,9 +1009,9 @@ namespace netset
                     {
                         CheckBox checkBox = new CheckBox();
                         checkBox.AutoSize = true;
-                        checkBox.Location = new Point(Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2));
+                        checkBox.Location = new Point(Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY));
                         checkBox.Name = this.att.Name;
-                        checkBox.Size = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                        checkBox.Size = new Size(Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                         checkBox.TabIndex = this._tabIndex++;
                         checkBox.Text = this.att.Content;
                         checkBox.UseVisualStyleBackColor = true;
@@ -1044,7 +1044,7 @@ namespace netset
                                     if (control7.Name == "NetSetFrame" && control7.GetType() == typeof(NetSetCustom))
                                     {
                                         ((NetSetCustom)control7).SetControlText(this.att.Name, this.att.Content);
-                                        ((NetSetCustom)control7).SetControlSize(this.att.Name, Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2), Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                                        ((NetSetCustom)control7).SetControlSize(this.att.Name, Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY), Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                                         ((NetSetCustom)control7).SetControlFont(this.att.Name, this.att.FontFamily, this.att.FontSize);
                                         ((NetSetCustom)control7).SetControlColor(this.att.Name, this.att.Foreground, this.att.Background);
                                     }
@@ -1066,12 +1066,12 @@ namespace netset
                     {
                         Label label = new Label();
                         label.AutoSize = true;
-                        label.Location = new Point(Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2));
+                        label.Location = new Point(Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY));
                         label.Name = this.att.Name;
-                        label.Size = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                        label.Size = new Size(Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                         // AutoSize together with MaximumSize lets the label grow only up to the
                         // layout size and wraps longer text inside it.
-                        label.MaximumSize = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                        label.MaximumSize = new Size(Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                         label.TabIndex = 0;
                         label.Text = this.att.Content;
                         label.ForeColor = this.att.Foreground;
@@ -1090,7 +1090,7 @@ namespace netset
                                 if (control5.Name == "NetSetFrame" && control5.GetType() == typeof(NetSetCustom))
                                 {
                                     ((NetSetCustom)control5).SetControlText(this.att.Name, this.att.Content);
-                                    ((NetSetCustom)control5).SetControlSize(this.att.Name, Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2), Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                                    ((NetSetCustom)control5).SetControlSize(this.att.Name, Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY), Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                                     ((NetSetCustom)control5).SetControlFont(this.att.Name, this.att.FontFamily, this.att.FontSize);
                                     ((NetSetCustom)control5).SetControlColor(this.att.Name, this.att.Foreground, this.att.Background);
                                 }
@@ -1103,12 +1103,12 @@ namespace netset
                 case "TextBox":
                     {
                         System.Windows.Forms.TextBox textBox = new System.Windows.Forms.TextBox();
-                        textBox.Location = new Point(Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2));
+                        textBox.Location = new Point(Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY));
                         // Multiline is set so that the layout Height takes effect. A single-line
                         // TextBox keeps a height fixed by its font.
                         textBox.Multiline = true;
                         textBox.Name = this.att.Name;
-                        textBox.Size = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                        textBox.Size = new Size(Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                         textBox.TabIndex = this._tabIndex++;
                         textBox.Text = this.att.Content;
                         textBox.ForeColor = this.att.Foreground;
@@ -1126,7 +1126,7 @@ namespace netset
                             {
                                 if (control12.Name == "NetSetFrame" && control12.GetType() == typeof(NetSetCustom))
                                 {
-                                    ((NetSetCustom)control12).SetControlSize(this.att.Name, Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2), Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                                    ((NetSetCustom)control12).SetControlSize(this.att.Name, Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY), Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                                     ((NetSetCustom)control12).SetControlFont(this.att.Name, this.att.FontFamily, this.att.FontSize);
                                 }
                             }
@@ -1148,7 +1148,7 @@ namespace netset
                         {
                             if (control4.Name == "NetSetFrame" && control4.GetType() == typeof(NetSetCustom))
                             {
-                                ((NetSetCustom)control4).AddSelectAdapterListColumn(this.att.Name, this.att.Content, Convert.ToInt32((float)this.att.Width * num2));
+                                ((NetSetCustom)control4).AddSelectAdapterListColumn(this.att.Name, this.att.Content, Convert.ToInt32(this.att.Width * scaleY));
                                 break;
                             }
                         }
@@ -1157,10 +1157,10 @@ namespace netset
                 case "ProgressBar":
                     {
                         System.Windows.Forms.ProgressBar progressBar = new System.Windows.Forms.ProgressBar();
-                        progressBar.Location = new Point(Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2));
+                        progressBar.Location = new Point(Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY));
                         // The name is fixed to "progressBar" whatever Name the layout gives.
                         progressBar.Name = "progressBar";
-                        progressBar.Size = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                        progressBar.Size = new Size(Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                         progressBar.TabIndex = 0;
                         progressBar.ForeColor = this.att.Foreground;
                         progressBar.BackColor = this.att.Background;
@@ -1210,9 +1210,9 @@ namespace netset
                 case "GroupBox":
                     {
                         GroupBox groupBox = new GroupBox();
-                        groupBox.Location = new Point(Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2));
+                        groupBox.Location = new Point(Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY));
                         groupBox.Name = this.att.Name;
-                        groupBox.Size = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                        groupBox.Size = new Size(Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                         groupBox.BackColor = this.att.Background;
                         groupBox.ForeColor = this.att.Foreground;
                         // Inside a NetSetCustom block, the new GroupBox is never added. Only the
@@ -1224,7 +1224,7 @@ namespace netset
                                 if (control10.Name == "NetSetFrame" && control10.GetType() == typeof(NetSetCustom))
                                 {
                                     ((NetSetCustom)control10).SetControlText(this.att.Name, this.att.Content);
-                                    ((NetSetCustom)control10).SetControlSize(this.att.Name, Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2), Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                                    ((NetSetCustom)control10).SetControlSize(this.att.Name, Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY), Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                                 }
                             }
                         }
@@ -1313,9 +1313,9 @@ namespace netset
                     {
                         ComboBox comboBox = new ComboBox();
                         comboBox.FormattingEnabled = true;
-                        comboBox.Location = new Point(Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2));
+                        comboBox.Location = new Point(Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY));
                         comboBox.Name = this.att.Name;
-                        comboBox.Size = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                        comboBox.Size = new Size(Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                         comboBox.TabIndex = this._tabIndex++;
                         comboBox.DropDownStyle = ComboBoxStyle.DropDownList;
                         comboBox.BackColor = this.att.Background;
@@ -1392,17 +1392,15 @@ namespace netset
                     }
                     if (this.reader.NodeType == XmlNodeType.EndElement)
                     {
-                        int index5 = this.GetLastForm().GetLastRegion().ListBoxs.Count - 1;
-                        PfvListBox pfvListBox2 = this.GetLastForm().GetLastRegion().ListBoxs[index5];
-                        Control.ControlCollection controls2 = pfvListBox2.Controls;
-                        int num4 = 0;
-                        for (int j = 0; j < controls2.Count; j++)
+                        int index = this.GetLastForm().GetLastRegion().ListBoxs.Count - 1;
+                        PfvListBox listBox = this.GetLastForm().GetLastRegion().ListBoxs[index];
+                        Control.ControlCollection controls = listBox.Controls;
+                        int height = 0;
+                        for (int j = 0; j < controls.Count; j++)
                         {
-                            Control control6 = pfvListBox2.Controls[j];
-                            int num5 = control6.Bounds.Bottom;
-                            if (num5 > num4)
+                            if (controls[j].Bounds.Bottom > height)
                             {
-                                num4 = num5;
+                                height = controls[j].Bounds.Bottom;
                             }
                         }
                         // The list is fitted to its content. Its height is the lowest child
@@ -1411,19 +1409,19 @@ namespace netset
                         // width 300, border 1, height 200, arrow 17 and lowest child 500 give
                         // width 281 and height 500. A lowest child at 150 gives width 298 and
                         // height 183.
-                        int num6 = pfvListBox2.Width - SystemInformation.BorderSize.Width * 2;
-                        int num7 = pfvListBox2.Height - SystemInformation.VerticalScrollBarArrowHeight;
-                        if (num7 > num4)
+                        int width = listBox.Width - SystemInformation.BorderSize.Width * 2;
+                        int minHeight = listBox.Height - SystemInformation.VerticalScrollBarArrowHeight;
+                        if (minHeight > height)
                         {
-                            num4 = num7;
+                            height = minHeight;
                         }
                         else
                         {
-                            num6 -= SystemInformation.VerticalScrollBarWidth;
+                            width -= SystemInformation.VerticalScrollBarWidth;
                         }
                         // Each call applies only the dimension named in BoundsSpecified.
-                        pfvListBox2.SetBounds(0, 0, num6, num4, BoundsSpecified.Width);
-                        pfvListBox2.SetBounds(0, 0, num6, num4, BoundsSpecified.Height);
+                        listBox.SetBounds(0, 0, width, height, BoundsSpecified.Width);
+                        listBox.SetBounds(0, 0, width, height, BoundsSpecified.Height);
                     }
                     break;
                 case "ListBoxItem":
@@ -1437,36 +1435,34 @@ namespace netset
                         // At the end of an item, a one-pixel dotted line is drawn under the lowest
                         // control in the list as a separator. Later items give their own y
                         // positions, so the line does not move them.
-                        int index7 = this.GetLastForm().GetLastRegion().ListBoxs.Count - 1;
-                        PfvListBox pfvListBox3 = this.GetLastForm().GetLastRegion().ListBoxs[index7];
-                        Control.ControlCollection controls3 = pfvListBox3.Controls;
-                        int num8 = 0;
-                        for (int k = 0; k < controls3.Count; k++)
+                        int index = this.GetLastForm().GetLastRegion().ListBoxs.Count - 1;
+                        PfvListBox listBox = this.GetLastForm().GetLastRegion().ListBoxs[index];
+                        Control.ControlCollection controls = listBox.Controls;
+                        int bottom = 0;
+                        for (int k = 0; k < controls.Count; k++)
                         {
-                            Control control8 = pfvListBox3.Controls[k];
-                            int num9 = control8.Bounds.Bottom;
-                            if (num9 > num8)
+                            if (controls[k].Bounds.Bottom > bottom)
                             {
-                                num8 = num9;
+                                bottom = controls[k].Bounds.Bottom;
                             }
                         }
-                        PictureBox pictureBox2 = new PictureBox();
-                        ((ISupportInitialize)pictureBox2).BeginInit();
-                        pictureBox2.Location = new Point(0, num8);
-                        pictureBox2.Name = "line";
-                        pictureBox2.Size = new Size(pfvListBox3.Width, 1);
-                        pictureBox2.TabIndex = 0;
-                        pictureBox2.TabStop = false;
-                        this.GetLastForm().GetLastRegion().ListBoxs[index7].Controls.Add(pictureBox2);
-                        ((ISupportInitialize)pictureBox2).EndInit();
-                        Bitmap bitmap2 = new Bitmap(pfvListBox3.Width, 1);
-                        Graphics graphics3 = Graphics.FromImage(bitmap2);
+                        PictureBox line = new PictureBox();
+                        ((ISupportInitialize)line).BeginInit();
+                        line.Location = new Point(0, bottom);
+                        line.Name = "line";
+                        line.Size = new Size(listBox.Width, 1);
+                        line.TabIndex = 0;
+                        line.TabStop = false;
+                        this.GetLastForm().GetLastRegion().ListBoxs[index].Controls.Add(line);
+                        ((ISupportInitialize)line).EndInit();
+                        Bitmap bitmap = new Bitmap(listBox.Width, 1);
+                        Graphics lineGraphics = Graphics.FromImage(bitmap);
                         Pen pen = new Pen(Color.Black, 1f);
                         pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
-                        graphics3.DrawLine(pen, 0, 0, pfvListBox3.Width, 0);
-                        graphics3.Dispose();
+                        lineGraphics.DrawLine(pen, 0, 0, listBox.Width, 0);
+                        lineGraphics.Dispose();
                         pen.Dispose();
-                        pictureBox2.Image = bitmap2;
+                        line.Image = bitmap;
                     }
                     break;
                 case "NetSetCustom":
@@ -1479,8 +1475,8 @@ namespace netset
                         NetSetCustom netSetCustom = new NetSetCustom(this.NetSetList);
                         netSetCustom.ForeColor = this.att.Foreground;
                         netSetCustom.BackColor = this.att.Background;
-                        netSetCustom.Location = new Point(Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2));
-                        netSetCustom.ClientSize = new Size(Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                        netSetCustom.Location = new Point(Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY));
+                        netSetCustom.ClientSize = new Size(Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                         netSetCustom.BorderStyle = BorderStyle.None;
                         // Nested elements find this control only when its Name is "NetSetFrame".
                         netSetCustom.Name = this.att.Name;
@@ -1512,7 +1508,7 @@ namespace netset
                         {
                             if (control11.Name == "NetSetFrame" && control11.GetType() == typeof(NetSetCustom))
                             {
-                                ((NetSetCustom)control11).SetControlSize(this.att.Name, Convert.ToInt32((float)this.att.x * num), Convert.ToInt32((float)this.att.y * num2), Convert.ToInt32((float)this.att.Width * num), Convert.ToInt32((float)this.att.Height * num2));
+                                ((NetSetCustom)control11).SetControlSize(this.att.Name, Convert.ToInt32(this.att.x * scaleX), Convert.ToInt32(this.att.y * scaleY), Convert.ToInt32(this.att.Width * scaleX), Convert.ToInt32(this.att.Height * scaleY));
                                 ((NetSetCustom)control11).SetControlFont(this.att.Name, this.att.FontFamily, this.att.FontSize);
                                 ((NetSetCustom)control11).SetControlColor(this.att.Name, this.att.Foreground, this.att.Background);
                             }
