@@ -182,7 +182,7 @@ namespace netset
         /// region. A read or parse error is logged to the debug list and Trace, and this window
         /// closes.
         /// </summary>
-        private void Form1_Load(object sender, EventArgs e)
+        private void MainWindow_Load(object sender, EventArgs e)
         {
             try
             {
@@ -259,7 +259,7 @@ namespace netset
             base.StartPosition = FormStartPosition.Manual;
             this.Text = "DebugWindow";
             base.Activated += new EventHandler(this.DebugWindow_Activated);
-            base.Load += new EventHandler(this.Form1_Load);
+            base.Load += new EventHandler(this.MainWindow_Load);
             base.ResumeLayout(false);
         }
         /// <summary>
@@ -279,17 +279,14 @@ namespace netset
         /// </summary>
         public PfvRegion GetPfvRegion(string name)
         {
-            PfvRegion result;
             foreach (PfvForm current in this._forms)
             {
                 if (current.GetRegion(this._region) != null && current.WindowName == name)
                 {
-                    result = current.GetRegion(this._region);
-                    return result;
+                    return current.GetRegion(this._region);
                 }
             }
-            result = null;
-            return result;
+            return null;
         }
 
         /// <summary>
@@ -319,14 +316,7 @@ namespace netset
                 if (array.Length > 0)
                 {
                     CheckBox checkBox = (CheckBox)array[0];
-                    this.OutputString(string.Concat(new object[]
-                    {
-                        pfvCheckBox.Name,
-                        ":",
-                        checkBox.Text,
-                        " = ",
-                        checkBox.Checked
-                    }));
+                    this.OutputString(pfvCheckBox.Name + ":" + checkBox.Text + " = " + checkBox.Checked);
                     PfvCheckBox pfvCheckBox2 = region.CheckBoxsFind(pfvCheckBox.Name);
                     AppSelect appSelect = new AppSelect();
                     appSelect.Name = checkBox.Name;
@@ -578,10 +568,7 @@ namespace netset
                     string value = this.reader.Value;
                     // Only spaces are trimmed. A value that is blank after trimming is skipped, so
                     // it never overwrites the value carried over from an earlier element.
-                    string text = value.Trim(new char[]
-                    {
-                        ' '
-                    });
+                    string text = value.Trim(' ');
                     if (text != string.Empty)
                     {
                         switch (name)
@@ -612,10 +599,7 @@ namespace netset
                             // Margin is "x,y[,...]". Only the first two parts are used, so
                             // "10,20,0,0" gives x = 10 and y = 20. Fewer than two parts throws.
                             case "Margin":
-                                string[] array = text.Split(new char[]
-                                {
-                                    ','
-                                });
+                                string[] array = text.Split(',');
                                 this.att.x = int.Parse(array[0]);
                                 this.att.y = int.Parse(array[1]);
                                 break;
@@ -1267,12 +1251,7 @@ namespace netset
                 case "region":
                     if (this.reader.NodeType == XmlNodeType.Element)
                     {
-                        this.tvDebug.Nodes[0].Nodes[this._forms.Count - 1].Nodes.Add(string.Concat(new string[]
-                        {
-                            this.Element,
-                            " : ",
-                            this._readregion
-                        }));
+                        this.tvDebug.Nodes[0].Nodes[this._forms.Count - 1].Nodes.Add(this.Element + " : " + this._readregion);
                         PfvRegion item5 = new PfvRegion
                         {
                             region = this._readregion,
@@ -1535,7 +1514,7 @@ namespace netset
         /// <summary>
         /// Parses the whole layout file into _forms. AttributeParser runs before ElementParser for
         /// each node, so the element code always sees the attributes of the node it handles.
-        /// Exceptions from reading or parsing reach Form1_Load.
+        /// Exceptions from reading or parsing reach MainWindow_Load.
         /// </summary>
         public void XmlConfigRead(string fname)
         {
@@ -1550,14 +1529,7 @@ namespace netset
             }
             this.att = new NetSetAttribute();
             this.win = new NetSetWindow();
-            try
-            {
-                this.reader = new XmlTextReader(fname);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            this.reader = new XmlTextReader(fname);
             // With no resolver, external DTDs and entities named in the file are not fetched.
             this.reader.XmlResolver = null;
             this._forms = new List<PfvForm>();
