@@ -43,11 +43,9 @@ namespace netset
             _region.Update();
 
             Control[] cmButton = _region.Controls.Find("ManInstButton", true);
-            Button ib;
             if (cmButton.Length > 0)
             {
-                ib = (Button)cmButton[0];
-                ib.Click += new EventHandler(Cancel_Click);
+                ((Button)cmButton[0]).Click += new EventHandler(Cancel_Click);
             }
 
             // If no progressBar is found the worker is never started and nothing is copied.
